@@ -47,7 +47,7 @@ public class EngineData : ScriptableObject {
 
 	public static void GetMaxPower(TorqueCurveData[] data, out int max, out int rpm, int step = -1)
 	{
-		max = 0;
+		max = int.MinValue;
 		rpm = 0;
 		if(step == -1) {
 			foreach(TorqueCurveData tcd in data)

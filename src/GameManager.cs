@@ -110,7 +110,7 @@ public class GameManager : MonoBehaviour {
 		// Quality drops automatically at most once, after FPS stays between 0 and 20 for over 3
 		// seconds; any good frame resets the timer.
 		if(!_autoLowQuality) {
-			if(_local.GameQuality == Quality.eLow) {
+			if(_local.GameQuality != Quality.eLow) {
 				if(PerfStats.FPS > 0 && PerfStats.FPS < 20f) {
 					if(_lowPerfStartTime > 0) {
 						if(Time.time - _lowPerfStartTime > 3f) {

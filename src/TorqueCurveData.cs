@@ -1,0 +1,6 @@
+[System.Serializable]
+public class TorqueCurveData
+{
+	public int rpm;
+	public int torque;
+}
