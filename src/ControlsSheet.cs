@@ -92,7 +92,7 @@ public class ControlsSheet : MenuSheet {
 		
 		var t = UIToggle.current.GetComponent<Tag>();
 
-		_local.InputMode = (InputMode)t.IntValue;
+		_local.InputMode = (Globals.InputModeType)t.IntValue;
 		SteeringLbl.text = t.StringValue;
 
 		_changed = true;

@@ -19,6 +19,24 @@ static class Play
 	}
 
 	/// <summary>
+	/// A fresh game started by the host, with its own game server, in the menu's first frames.
+	/// </summary>
+	public static void Start()
+	{
+		Reset();
+		Host.Start(PlayerPrefs.FilePath);
+		Frames(2);
+	}
+
+	public static void Click(string name) => Active<UIButton>(name).OnClick();
+
+	public static T Active<T>(string name) where T : Component => Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), c => c.name == name) ?? throw new Exception("no active " + name);
+
+	public static string Text(string label) => Active<UILabel>(label).text;
+
+	public static GameDataProperties Data => GameObject.Find("_GameData_").GetComponent<GameDataProperties>();
+
+	/// <summary>
 	/// Forgets the loaded player, so the next LocalPlayer.Instance() reads the saved one.
 	/// </summary>
 	public static void ReloadPlayer()

@@ -1,0 +1,107 @@
+using UnityEngine;
+using UnityEngine.Purchasing;
+
+/// <summary>
+/// The "_GameData_" prefab: the vehicles with their prefabs, chassis, cameras and fuel tank. Its in-app
+/// products go into the billing service's catalogue.
+/// </summary>
+public static class GameData
+{
+	public static GameObject Prefab;
+
+	public static void Build()
+	{
+		Store.AddProduct("chassis.heavy", "Heavy 8x4 chassis, ready for any job");
+		Prefab = Runtime.Prefab("_GameData_", d =>
+		{
+			var data = d.AddComponent<GameDataProperties>();
+			data.Vehicles = new[] { Vehicle(d, 0, "Hauler", Truck()) };
+		});
+	}
+
+	/// <summary>
+	/// An instance of the prefab, named as the game looks for it.
+	/// </summary>
+	public static GameDataProperties Create()
+	{
+		var go = (GameObject)Object.Instantiate(Prefab);
+		go.name = "_GameData_";
+		return go.GetComponent<GameDataProperties>();
+	}
+
+	private static VehicleProperties Vehicle(GameObject data, int id, string name, GameObject prefab)
+	{
+		var vp = Host.Child<VehicleProperties>(data.transform, name);
+		vp.ID = id;
+		vp.Name = name;
+		vp.Prefab = prefab;
+		vp.Fuel = 300;
+		vp.Engine = new EngineData { Name = "D13", FuelConsumption = 32, TorqueCurve = Curve(1000, 1800, 1400, 2400, 1900, 2100) };
+		vp.Gearbox = new GearboxData { Gears = new[] { -10f, 0f, 14f, 10f, 7f, 5f, 3.5f, 2.5f, 1.7f, 1.2f, 1f, 0.8f }, FinalDrive = 3.4f };
+		return vp;
+	}
+
+	private static TorqueCurveData[] Curve(params int[] rpmTorque)
+	{
+		var curve = new TorqueCurveData[rpmTorque.Length / 2];
+		for (int i = 0; i < curve.Length; i++)
+			curve[i] = new TorqueCurveData { rpm = rpmTorque[2 * i], torque = rpmTorque[2 * i + 1] };
+		return curve;
+	}
+
+	/// <summary>
+	/// A heavy truck with four chassis: 4x2, 6x2 with a liftable axle, 6x4 after three jobs, and an 8x4
+	/// sold only in the app store.
+	/// </summary>
+	private static GameObject Truck()
+	{
+		return Runtime.Prefab("Hauler", t =>
+		{
+			t.AddComponent<Rigidbody>().mass = 8000;
+			var body = t.AddComponent<BoxCollider>();
+			body.center = new Vector3(0, 1.5f, 0);
+			body.size = new Vector3(2.5f, 3, 7);
+			var tank = t.AddComponent<FuelTank>();
+			tank.tankCapacity = tank.currentFuel = 400;
+			var drive = t.AddComponent<Drivetrain>();
+			drive.fuelTanks = new[] { tank };
+			var axles = t.AddComponent<Axles>();
+			axles.frontAxle = new Axle { leftWheel = Host.Child<Wheel>(t.transform, "Wheel FL"), rightWheel = Host.Child<Wheel>(t.transform, "Wheel FR"), maxSteeringAngle = 35 };
+			t.AddComponent<CarDynamics>();
+			t.AddComponent<SoundController>();
+			var vim = t.AddComponent<VehicleInputManager>();
+			vim.Chassis = new[]
+			{
+				Chassis(t, 0, "4x2", 0, 0, null, false),
+				Chassis(t, 1, "6x2 Lift", 2500, 0, null, true),
+				Chassis(t, 2, "6x4", 9000, 3, null, false),
+				Chassis(t, 3, "8x4 Heavy", -1, 0, "chassis.heavy", false),
+			};
+			vim.ExteriorObjects = new[] { Host.Child(t.transform, "Beacon") };
+		});
+	}
+
+	private static ChassisProperties Chassis(GameObject truck, int id, string name, int price, int unlock, string iap, bool liftable)
+	{
+		var c = Host.Child<ChassisProperties>(truck.transform, "Chassis " + name);
+		c.gameObject.SetActive(false);
+		c.ID = id;
+		c.Name = name;
+		c.Price = price;
+		c.UnlockValue = unlock;
+		c.IAPId = iap;
+		c.TowConnection = Host.Child(c.transform, "Tow").transform;
+		c.TowConnection.localPosition = new Vector3(0, 1.2f, -2);
+		c.Axles = new ChassisAxleData[id == 0 ? 1 : 2];
+		for (int i = 0; i < c.Axles.Length; i++)
+			c.Axles[i] = new ChassisAxleData
+			{
+				LeftWheel = Host.Child<Wheel>(c.transform, "Wheel L" + i),
+				RightWheel = Host.Child<Wheel>(c.transform, "Wheel R" + i),
+				Powered = i == 0 || id >= 2,
+				Liftable = i > 0 && liftable,
+				SteeringAngle = i > 0 && id == 3 ? 20 : 0,
+			};
+		return c;
+	}
+}

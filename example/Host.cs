@@ -1,0 +1,161 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Plays the engine's and the player's part: starts the game server, registers the scenes, loads the menu
+/// and runs the commands.
+/// </summary>
+public static class Host
+{
+	public static GameServer Server;
+
+	public static void Start(string prefsPath)
+	{
+		Runtime.Reset(prefsPath);
+		Server?.Dispose();
+		Server = new GameServer();
+		GameData.Build();
+		Runtime.RegisterScene("menu", MenuScene.Build);
+		Runtime.RegisterScene("Levelloader", () => new GameObject("LevelLoader").AddComponent<LevelLoader>());
+		SceneManager.LoadScene("menu");
+	}
+
+	/// <summary>
+	/// Runs one command; false once the game has quit or on quit.
+	/// </summary>
+	public static bool Run(string line)
+	{
+		string[] words = line.Trim().Split(' ', 2);
+		string arg = words.Length > 1 ? words[1] : "";
+		switch (words[0])
+		{
+			case "frames":
+				for (int i = int.Parse(arg); i > 0 && !Runtime.QuitRequested; i--)
+					Runtime.Frame();
+				break;
+			case "click":
+				var button = Active<UIButton>(arg);
+				if (button != null)
+					button.OnClick();
+				break;
+			case "toggle":
+				var toggle = Active<UIToggle>(arg);
+				if (toggle != null)
+					toggle.value = true;
+				break;
+			case "center":
+				Center(arg);
+				break;
+			case "key":
+				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+				Runtime.Frame();
+				break;
+			case "axis":
+				string[] a = arg.Split(' ');
+				Input.SetAxis(a[0], float.Parse(a[1], CultureInfo.InvariantCulture));
+				break;
+			case "joystick":
+				Input.JoystickNames = arg == "none" ? new string[0] : new[] { arg };
+				break;
+			case "show":
+				Console.Write(Show());
+				break;
+			case "quit":
+				return false;
+			case "":
+				break;
+			default:
+				Console.WriteLine("unknown command: " + line);
+				break;
+		}
+		if (Runtime.QuitRequested)
+			Console.WriteLine("[application quit]");
+		return !Runtime.QuitRequested;
+	}
+
+	private static T Active<T>(string name) where T : Component
+	{
+		T found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name);
+		if (found == null)
+			Console.WriteLine("no active " + typeof(T).Name + " named " + name);
+		return found;
+	}
+
+	private static void Center(string text)
+	{
+		foreach (var coc in UnityEngine.Object.FindObjectsOfType<UICenterOnChild>())
+			foreach (Transform item in coc.transform)
+				if (item.GetComponentInChildren<UILabel>()?.text == text)
+				{
+					coc.CenterOn(item);
+					return;
+				}
+		Console.WriteLine("no item " + text);
+	}
+
+	/// <summary>
+	/// The screen: scene, funds, cameras, every active label by object name with its text.
+	/// </summary>
+	public static string Show()
+	{
+		var s = new StringBuilder("--- scene " + Runtime.ActiveScene + ", funds $" + LocalPlayer.Instance().Funds + "\n");
+		foreach (var camera in UnityEngine.Object.FindObjectsOfType<Camera>())
+			s.Append("  camera " + camera.name + " at " + camera.transform.position + "\n");
+		foreach (var label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+			if (label.text.Length > 0)
+				s.Append("  " + label.name + ": " + label.text.Replace("\n", " / ") + "\n");
+		return s.ToString();
+	}
+
+	#region Scene building
+	/// <summary>
+	/// Fills a script's empty widget fields (labels, buttons, toggles, sprites, object holders) with a child
+	/// object named after the field; a button gets a label of its own.
+	/// </summary>
+	public static T Fill<T>(T script) where T : Component
+	{
+		foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			Type t = f.FieldType;
+			if (f.GetValue(script) != null || !(t == typeof(GameObject) || typeof(UIWidget).IsAssignableFrom(t) || typeof(UIButton).IsAssignableFrom(t) || t == typeof(UIToggle)))
+				continue;
+			var go = Child(script.transform, f.Name);
+			if (t == typeof(GameObject))
+			{
+				f.SetValue(script, go);
+				continue;
+			}
+			f.SetValue(script, go.AddComponent(t));
+			if (t == typeof(UIButton))
+				go.AddComponent<UILabel>();
+		}
+		return script;
+	}
+
+	public static GameObject Child(Transform parent, string name)
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	public static T Child<T>(Transform parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
+
+	/// <summary>
+	/// A button with a label reading its name, calling onClick.
+	/// </summary>
+	public static UIButton Button(Transform parent, string name, EventDelegate.Callback onClick)
+	{
+		var button = Child<UIButton>(parent, name);
+		button.gameObject.AddComponent<UILabel>();
+		if (onClick != null)
+			button.onClick.Add(new EventDelegate(onClick));
+		return button;
+	}
+	#endregion
+}
