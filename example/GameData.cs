@@ -15,7 +15,7 @@ public static class GameData
 		Prefab = Runtime.Prefab("_GameData_", d =>
 		{
 			var data = d.AddComponent<GameDataProperties>();
-			data.Vehicles = new[] { Vehicle(d, 0, "Hauler", Truck()) };
+			data.Vehicles = new[] { Vehicle(d, 0, "Hauler", Truck(false)), Vehicle(d, 1, "Van", Truck(true)) };
 		});
 	}
 
@@ -51,13 +51,13 @@ public static class GameData
 
 	/// <summary>
 	/// A heavy truck with four chassis: 4x2, 6x2 with a liftable axle, 6x4 after three jobs, and an 8x4
-	/// sold only in the app store.
+	/// sold only in the app store; or a light truck with one. Cameras: driver, chase, top.
 	/// </summary>
-	private static GameObject Truck()
+	private static GameObject Truck(bool light)
 	{
-		return Runtime.Prefab("Hauler", t =>
+		return Runtime.Prefab(light ? "Van" : "Hauler", t =>
 		{
-			t.AddComponent<Rigidbody>().mass = 8000;
+			t.AddComponent<Rigidbody>().mass = light ? 3000 : 8000;
 			var body = t.AddComponent<BoxCollider>();
 			body.center = new Vector3(0, 1.5f, 0);
 			body.size = new Vector3(2.5f, 3, 7);
@@ -69,15 +69,35 @@ public static class GameData
 			axles.frontAxle = new Axle { leftWheel = Host.Child<Wheel>(t.transform, "Wheel FL"), rightWheel = Host.Child<Wheel>(t.transform, "Wheel FR"), maxSteeringAngle = 35 };
 			t.AddComponent<CarDynamics>();
 			t.AddComponent<SoundController>();
-			var vim = t.AddComponent<VehicleInputManager>();
-			vim.Chassis = new[]
+			VehicleInputManager vim = light ? t.AddComponent<LightTruck>() : t.AddComponent<CTSVehicle>();
+			vim.Chassis = light ? new[] { Chassis(t, 0, "Van", 0, 0, null, false) } : new[]
 			{
 				Chassis(t, 0, "4x2", 0, 0, null, false),
 				Chassis(t, 1, "6x2 Lift", 2500, 0, null, true),
 				Chassis(t, 2, "6x4", 9000, 3, null, false),
 				Chassis(t, 3, "8x4 Heavy", -1, 0, "chassis.heavy", false),
 			};
+			if (!light)
+				((CTSVehicle)vim).TrailerTowPoint = Host.Child(t.transform, "TowPoint").transform;
 			vim.ExteriorObjects = new[] { Host.Child(t.transform, "Beacon") };
+			var driver = Host.Child<Camera>(t.transform, "DriverCam");
+			driver.gameObject.AddComponent<CameraSettings>();
+			driver.transform.localPosition = new Vector3(-0.5f, 2.5f, 2.5f);
+			var chase = Host.Child<Camera>(t.transform, "ChaseCam");
+			chase.gameObject.AddComponent<CameraSmoothFollow>().Target = t.transform;
+			var top = Host.Child<Camera>(t.transform, "TopCam");
+			top.transform.localPosition = new Vector3(0, 40, 0);
+			top.gameObject.AddComponent<CameraTopFollow>().ZoomAmount = 20;
+			vim.Cameras = new[] { driver.gameObject, chase.gameObject, top.gameObject };
+			driver.enabled = chase.enabled = top.enabled = false;
+			vim.Headlights = Host.Child(t.transform, "Headlights");
+			vim.HighBeam = Host.Child(t.transform, "HighBeam");
+			vim.IndicatorLeft = Host.Child(t.transform, "IndicatorLeft");
+			vim.IndicatorRight = Host.Child(t.transform, "IndicatorRight");
+			vim.RainDrops = Host.Child(t.transform, "RainDrops");
+			foreach (var part in new[] { vim.Headlights, vim.HighBeam, vim.IndicatorLeft, vim.IndicatorRight, vim.RainDrops })
+				part.SetActive(false);
+			vim.Horn = Host.Child<AudioSource>(t.transform, "Horn");
 		});
 	}
 

@@ -22,6 +22,8 @@ public static class Host
 		GameData.Build();
 		Runtime.RegisterScene("menu", MenuScene.Build);
 		Runtime.RegisterScene("Levelloader", () => new GameObject("LevelLoader").AddComponent<LevelLoader>());
+		Runtime.RegisterScene("IW_World", WorldScene.Build);
+		Runtime.RegisterScene("Traffic", WorldScene.BuildTraffic);
 		SceneManager.LoadScene("menu");
 	}
 
@@ -32,7 +34,23 @@ public static class Host
 	{
 		string[] words = line.Trim().Split(' ', 2);
 		string arg = words.Length > 1 ? words[1] : "";
-		switch (words[0])
+		try
+		{
+			if (!Command(words[0], arg))
+				return false;
+		}
+		catch (Exception e)
+		{
+			Console.WriteLine("Exception: " + e);
+		}
+		if (Runtime.QuitRequested)
+			Console.WriteLine("[application quit]");
+		return !Runtime.QuitRequested;
+	}
+
+	private static bool Command(string command, string arg)
+	{
+		switch (command)
 		{
 			case "frames":
 				for (int i = int.Parse(arg); i > 0 && !Runtime.QuitRequested; i--)
@@ -62,6 +80,9 @@ public static class Host
 			case "joystick":
 				Input.JoystickNames = arg == "none" ? new string[0] : new[] { arg };
 				break;
+			case "place":
+				Place(arg);
+				break;
 			case "show":
 				Console.Write(Show());
 				break;
@@ -70,12 +91,10 @@ public static class Host
 			case "":
 				break;
 			default:
-				Console.WriteLine("unknown command: " + line);
+				Console.WriteLine("unknown command: " + command);
 				break;
 		}
-		if (Runtime.QuitRequested)
-			Console.WriteLine("[application quit]");
-		return !Runtime.QuitRequested;
+		return true;
 	}
 
 	private static T Active<T>(string name) where T : Component
@@ -99,13 +118,47 @@ public static class Host
 	}
 
 	/// <summary>
+	/// Moves the player's vehicle to the middle of a cell.
+	/// </summary>
+	private static void Place(string cell)
+	{
+		IWCellData data;
+		if (IWPlayer.Instance == null || !IWManager.Instance.Cells.TryGetValue(cell, out data))
+		{
+			Console.WriteLine("no vehicle or no cell " + cell);
+			return;
+		}
+		var vim = IWPlayer.Instance.GetComponent<VehicleInputManager>();
+		var spot = new GameObject("place").transform;
+		spot.position = data.cell.transform.position + Vector3.up * 0.8f;
+		spot.rotation = vim.transform.rotation;
+		vim.ResetVehiclePosition(spot);
+		UnityEngine.Object.DestroyImmediate(spot.gameObject);
+	}
+
+	/// <summary>
 	/// The screen: scene, funds, cameras, every active label by object name with its text.
 	/// </summary>
 	public static string Show()
 	{
 		var s = new StringBuilder("--- scene " + Runtime.ActiveScene + ", funds $" + LocalPlayer.Instance().Funds + "\n");
 		foreach (var camera in UnityEngine.Object.FindObjectsOfType<Camera>())
-			s.Append("  camera " + camera.name + " at " + camera.transform.position + "\n");
+			if (camera.enabled)
+				s.Append("  camera " + camera.name + " at " + camera.transform.position + "\n");
+		if (IWPlayer.Instance != null && IWPlayer.Instance.Cell != null)
+		{
+			var vim = IWPlayer.Instance.GetComponent<VehicleInputManager>();
+			s.Append("  vehicle in cell " + IWPlayer.Instance.Cell.GetKey() + " at " + vim.transform.position + ", heading " + Mathf.RoundToInt(vim.transform.eulerAngles.y)
+				+ ", fuel " + vim.GetFuelLevel().ToString("F1", CultureInfo.InvariantCulture) + " L, " + vim.TravelDistance + " m driven, on:");
+			foreach (var part in new[] { vim.Headlights, vim.HighBeam, vim.IndicatorLeft, vim.IndicatorRight, vim.RainDrops })
+				if (part.activeSelf)
+					s.Append(" " + part.name);
+			s.Append(vim.Horn.isPlaying ? " Horn\n" : "\n");
+		}
+		s.Append("  buttons:");
+		foreach (var button in UnityEngine.Object.FindObjectsOfType<UIButton>())
+			s.Append(" " + button.name);
+		s.Append("\n");
 		foreach (var label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 			if (label.text.Length > 0)
 				s.Append("  " + label.name + ": " + label.text.Replace("\n", " / ") + "\n");

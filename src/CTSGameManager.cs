@@ -74,7 +74,7 @@ public class CTSGameManager : CarGameManager
         {
             if(_stats == null)
             {
-                _stats = LocalPlayer.Instance().ActiveProfile.AddStats();
+                _stats = global::LocalPlayer.Instance().ActiveProfile.AddStats();
                 _stats.VehicleId = _local.VehicleID;
             }
             return _stats;
@@ -144,6 +144,7 @@ public class CTSGameManager : CarGameManager
             _gmh.ExitButton.onClick.Add(new EventDelegate(OnExitButton));
             _gmh.QuitYes.onClick.Add(new EventDelegate(OnQuit_Yes));
             _gmh.QuitNo.onClick.Add(new EventDelegate(OnQuit_No));
+            _gmh.QuitApp.onClick.Add(new EventDelegate(OnQuitApp));
             _gmh.DriverCamera.onClick.Add(new EventDelegate(ChangeCamera));
             _gmh.Trailer.onClick.Add(new EventDelegate(OnTrailerBtn));
             _gmh.FuelBtn.onClick.Add(new EventDelegate(OnFuelStationBtn));
@@ -1809,7 +1810,7 @@ public class CTSGameManager : CarGameManager
         OverlayManager.Instance.DoCycle(delegate
         {
             UpdateWorldOrigin();
-            TollGate tg = _gmh.Toll;
+            TollUI tg = _gmh.Toll;
             tg.Show(_local.AdValue, _iwTollGate, _local.Ads.IsRewardedVideoReady(), OnBuyTollCallback, OnAdsTollCallback, OnCancelTollCallback);
         });
     }

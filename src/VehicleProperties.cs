@@ -19,7 +19,7 @@ public class VehicleProperties : MonoBehaviour
 	public string SpawnCell;
 	public string WorldMap;
 	public bool Snow;
-	public bool Outside;
+	public bool Outside = true;
 	public float Fuel = 100f;
 	public int Mileage;
 	public int Jobs;

@@ -6,7 +6,11 @@ using Xunit;
 
 public class MenuTests
 {
-	public MenuTests() => Play.Start();
+	public MenuTests()
+	{
+		Play.Reset();
+		Play.Start();
+	}
 
 	private static VehicleInputManager Truck => Object.FindObjectsOfType<VehicleInputManager>().Single();
 

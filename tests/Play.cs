@@ -15,7 +15,10 @@ static class Play
 	{
 		Runtime.Reset(Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json"));
 		Runtime.FrameTime = 1f / 30f;
+		Globals.Beta = false;
 		ReloadPlayer();
+		while (!Directory.Exists("Assets"))
+			Directory.SetCurrentDirectory("..");
 	}
 
 	/// <summary>
@@ -23,10 +26,49 @@ static class Play
 	/// </summary>
 	public static void Start()
 	{
-		Reset();
 		Host.Start(PlayerPrefs.FilePath);
 		Frames(2);
 	}
+
+	/// <summary>
+	/// Starts the game and drives from the menu into the world with the vehicle, a gamepad if named.
+	/// </summary>
+	public static void World(int vehicle = 0, params string[] joystick)
+	{
+		Start();
+		LocalPlayer.Instance().VehicleID = vehicle;
+		Input.JoystickNames = joystick;
+		Click("Next");
+		Frames(20);
+		Click("Next");
+		Frames(60);
+	}
+
+	public static CTSGameManager GM => (CTSGameManager)GameManager.Instance();
+
+	/// <summary>
+	/// Saves a player: its settings and vehicle 0's fields, as a JSON text.
+	/// </summary>
+	public static void Saved(string settings, string vehicle)
+	{
+		PlayerPrefs.SetString("player", "{" + settings + "\"vehicles\":{\"0\":{\"state\":{},\"map\":\"Europe.json\",\"fuel\":300,\"mileage\":0,\"jobs\":0,\"ticket\":false,\"snow\":false,\"outside\":true," + vehicle + "}}}");
+		PlayerPrefs.Save();
+	}
+
+	/// <summary>
+	/// Puts the player's vehicle at a point of a cell with a heading, for two frames.
+	/// </summary>
+	public static void Put(string cell, float x, float z, float heading)
+	{
+		var spot = new GameObject("spot").transform;
+		spot.position = IWManager.Instance.Cells[cell].cell.transform.position + new Vector3(x, 0.8f, z);
+		spot.rotation = Quaternion.Euler(0, heading, 0);
+		GM.VIM.ResetVehiclePosition(spot);
+		UnityEngine.Object.DestroyImmediate(spot.gameObject);
+		Frames(2);
+	}
+
+	public static string Arrow(string cell) => IWManager.Instance.Cells[cell].cell.Arrow.gameObject.activeSelf ? IWManager.Instance.Cells[cell].cell.Arrow.text : null;
 
 	public static void Click(string name) => Active<UIButton>(name).OnClick();
 

@@ -18,6 +18,9 @@ public class GameServer : IDisposable
 	/// <summary>Prices of the items on sale, by item id.</summary>
 	private static readonly Dictionary<int, int> Prices = new Dictionary<int, int> { { 1, 2500 }, { 2, 9000 } };
 
+	/// <summary>Price of a litre of fuel; the game shows the same.</summary>
+	public const int FuelPrice = 2;
+
 	/// <summary>Items that an in-app purchase unlocks, by product id.</summary>
 	private static readonly Dictionary<string, int> Purchases = new Dictionary<string, int> { { "chassis.heavy", 3 } };
 
@@ -34,9 +37,10 @@ public class GameServer : IDisposable
 
 	public string Url { get; }
 
-	public GameServer()
+	/// <summary>Listens on the port, or on a free one.</summary>
+	public GameServer(int port = 0)
 	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
+		var probe = new TcpListener(IPAddress.Loopback, port);
 		probe.Start();
 		Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
@@ -71,6 +75,9 @@ public class GameServer : IDisposable
 		switch (route)
 		{
 			case "/buyitem/": return BuyItem(p, data);
+			case "/buyfuel/": return BuyFuel(p, data);
+			case "/pay/": return Pay(p, data);
+			case "/ad/": return Ad(p, data);
 			default: return Error("errNoRequest");
 		}
 	}
@@ -93,6 +100,38 @@ public class GameServer : IDisposable
 		p.Items.Add(item);
 		return Ok("funds", p.Funds, "itemid", item);
 	}
+
+	/// <summary>Fuel for funds, or free after an ad; the amount comes back in thousandths of a litre.</summary>
+	private Dictionary<string, object> BuyFuel(Profile p, JsonElement data)
+	{
+		int amount = Int(data, "amount");
+		if (data.GetProperty("funds").GetBoolean())
+		{
+			if (p.Funds < amount * FuelPrice) return Error("errNoFunds");
+			p.Funds -= amount * FuelPrice;
+		}
+		return Ok("funds", p.Funds, "amount", amount * 1000);
+	}
+
+	/// <summary>A payment (toll, help); answers a new token.</summary>
+	private Dictionary<string, object> Pay(Profile p, JsonElement data)
+	{
+		if (Str(data, "token") != p.Token) return Error("errToken");
+		if (p.Funds < Int(data, "amount")) return Error("errNoFunds");
+		p.Funds -= Int(data, "amount");
+		return Ok("funds", p.Funds, "token", NewToken(p));
+	}
+
+	/// <summary>A watched ad; answers a new token.</summary>
+	private Dictionary<string, object> Ad(Profile p, JsonElement data)
+	{
+		if (Str(data, "token") != p.Token) return Error("errToken");
+		return Ok("funds", p.Funds, "token", NewToken(p));
+	}
+
+	private static string NewToken(Profile p) => p.Token = Guid.NewGuid().ToString("N");
+
+	private static string Str(JsonElement data, string key) => data.TryGetProperty(key, out JsonElement v) ? v.GetString() : null;
 
 	private static int Int(JsonElement data, string key) => data.TryGetProperty(key, out JsonElement v) && v.ValueKind == JsonValueKind.Number ? v.GetInt32() : 0;
 

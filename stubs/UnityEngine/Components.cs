@@ -42,10 +42,10 @@ namespace UnityEngine
 					foreach (var body in all)
 						if (body.enabled && !body.isTrigger && body.GetComponentInParent<Rigidbody>() != null && trigger.bounds.Intersects(body.bounds))
 							now.Add((trigger, body));
-			foreach (var p in now)
-				if (!_touching.Contains(p)) Notify(p, "OnTriggerEnter");
 			foreach (var p in _touching)
 				if (!now.Contains(p) && p.Item1 && p.Item2) Notify(p, "OnTriggerExit");
+			foreach (var p in now)
+				if (!_touching.Contains(p)) Notify(p, "OnTriggerEnter");
 			_touching = now;
 		}
 

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// A light truck's trailer.
+/// </summary>
+public class LTTrailer : MonoBehaviour
+{
+	public Job Job;
+	public int PrefabIdx;
+	public Renderer Renderer;
+}
