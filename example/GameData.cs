@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 
 /// <summary>
-/// The "_GameData_" prefab: the vehicles with their prefabs, chassis, cameras and fuel tank. Its in-app
-/// products go into the billing service's catalogue.
+/// The "_GameData_" prefab: the vehicles with their prefabs, chassis, cameras and fuel tank; the cargo;
+/// the trailers by type. Its in-app products go into the billing service's catalogue.
 /// </summary>
 public static class GameData
 {
@@ -16,6 +16,12 @@ public static class GameData
 		{
 			var data = d.AddComponent<GameDataProperties>();
 			data.Vehicles = new[] { Vehicle(d, 0, "Hauler", Truck(false)), Vehicle(d, 1, "Van", Truck(true)) };
+			data.Cargo = new[] { Cargo(d, 1, "Timber", true), Cargo(d, 2, "Groceries", false), Cargo(d, 3, "Parcels", false) };
+			data.Trailers = new[]
+			{
+				new TrailerPrefabs { Type = TrailerType.eFlatbed, Prefabs = new[] { Trailer("Flatbed", TrailerType.eFlatbed) } },
+				new TrailerPrefabs { Type = TrailerType.eBox, Prefabs = new[] { Trailer("Box trailer", TrailerType.eBox) } },
+			};
 		});
 	}
 
@@ -39,6 +45,58 @@ public static class GameData
 		vp.Engine = new EngineData { Name = "D13", FuelConsumption = 32, TorqueCurve = Curve(1000, 1800, 1400, 2400, 1900, 2100) };
 		vp.Gearbox = new GearboxData { Gears = new[] { -10f, 0f, 14f, 10f, 7f, 5f, 3.5f, 2.5f, 1.7f, 1.2f, 1f, 0.8f }, FinalDrive = 3.4f };
 		return vp;
+	}
+
+	/// <summary>
+	/// Cargo carried on top of a flatbed, or in a box trailer painted for it.
+	/// </summary>
+	private static CargoProperties Cargo(GameObject data, int id, string name, bool onTop)
+	{
+		var cp = Host.Child<CargoProperties>(data.transform, name);
+		cp.ID = id;
+		if (onTop)
+			cp.Prefab = Runtime.Prefab(name, load =>
+			{
+				load.AddComponent<Tag>();
+				load.AddComponent<Rigidbody>().mass = 12000;
+			});
+		else
+			cp.TrailerMaterial = new Material(name + " livery");
+		return cp;
+	}
+
+	private static GameObject Trailer(string name, TrailerType type)
+	{
+		return Runtime.Prefab(name, t =>
+		{
+			t.AddComponent<Rigidbody>().mass = 6000;
+			var zone = t.AddComponent<BoxCollider>();
+			zone.isTrigger = true;
+			zone.size = new Vector3(6, 6, 16);
+			var trailer = t.AddComponent<Trailer>();
+			trailer.Type = type;
+			trailer.Transf = t.transform;
+			trailer.Joint = t.AddComponent<ConfigurableJoint>();
+			trailer.Anchor = Host.Child(t.transform, "Anchor").transform;
+			trailer.Anchor.localPosition = new Vector3(0, 1.2f, 6);
+			trailer.Stand = Host.Child<Tag>(t.transform, "Stand");
+			trailer.Renderer = t.AddComponent<Renderer>();
+			trailer.Renderer.sharedMaterials = new[] { new Material("trailer paint") };
+		});
+	}
+
+	/// <summary>
+	/// Light cargo that a light truck loads, the host's LightCargoPrefab.
+	/// </summary>
+	public static GameObject LightCargo()
+	{
+		return Runtime.Prefab("Parcels", c =>
+		{
+			c.AddComponent<BoxCollider>().isTrigger = true;
+			var cargo = c.AddComponent<LightCargo>();
+			cargo.CargoRenderer = c.AddComponent<Renderer>();
+			cargo.CargoRenderer.sharedMaterials = new[] { new Material("parcel box") };
+		});
 	}
 
 	private static TorqueCurveData[] Curve(params int[] rpmTorque)
@@ -78,7 +136,10 @@ public static class GameData
 				Chassis(t, 3, "8x4 Heavy", -1, 0, "chassis.heavy", false),
 			};
 			if (!light)
+			{
 				((CTSVehicle)vim).TrailerTowPoint = Host.Child(t.transform, "TowPoint").transform;
+				((CTSVehicle)vim).TrailerTowPoint.localPosition = new Vector3(0, 1.2f, -2);
+			}
 			vim.ExteriorObjects = new[] { Host.Child(t.transform, "Beacon") };
 			var driver = Host.Child<Camera>(t.transform, "DriverCam");
 			driver.gameObject.AddComponent<CameraSettings>();

@@ -42,6 +42,7 @@ public static class WorldScene
 		gm.DirectionalLight = new GameObject("Sun").AddComponent<Light>();
 		gm.LocalTestVehicle = 0;
 		gm.TestGearbox = GearboxType.eAutomatic;
+		gm.LightCargoPrefab = GameData.LightCargo();
 	}
 
 	public static void BuildTraffic()
@@ -74,13 +75,14 @@ public static class WorldScene
 		hud.BuyFuel = Dialog<BuyFuelUI>(ui, "Fuel");
 		hud.Toll = Dialog<TollUI>(ui, "Toll");
 
-		var gps = hud.SimpleGPS = Host.Child<SimpleGPSUI>(ui, "GPSDialog");
-		gps.ItemPrefab = Runtime.Prefab("Destination", item =>
+		var item = Runtime.Prefab("Destination", i =>
 		{
-			item.AddComponent<UIButton>();
-			item.AddComponent<UILabel>();
-			item.AddComponent<UISprite>();
+			i.AddComponent<UIButton>();
+			i.AddComponent<UILabel>();
+			i.AddComponent<UISprite>();
 		});
+		var gps = hud.SimpleGPS = Host.Child<SimpleGPSUI>(ui, "GPSDialog");
+		gps.ItemPrefab = item;
 		gps.List = Host.Child(gps.transform, "Destinations");
 		gps.JobBtn = Host.Button(gps.transform, "NavigateJob", gps.OnJob);
 		Host.Button(gps.transform, "NavigateFuel", gps.OnFuel);
@@ -95,9 +97,20 @@ public static class WorldScene
 		Host.Button(seat.transform, "SeatDone", seat.OnDone);
 		seat.gameObject.SetActive(false);
 
-		hud.JobDest = Host.Child<JobDestinationUI>(ui, "JobDestinations");
-		hud.Reward = Host.Child<RewardUI>(ui, "Reward");
-		return Host.Fill(hud);
+		var dest = hud.JobDest = Host.Child<JobDestinationUI>(ui, "JobDestinations");
+		dest.ItemPrefab = item;
+		dest.List = Host.Child(dest.transform, "DestinationList");
+		Host.Button(dest.transform, "CloseDestinations", dest.Hide);
+		dest.gameObject.SetActive(false);
+
+		var reward = hud.Reward = Host.Fill(Host.Child<RewardUI>(ui, "Reward"));
+		reward.BonusBtn.onClick.Add(new EventDelegate(reward.OnBonus));
+		Host.Button(reward.transform, "RewardOk", reward.OnOk);
+		reward.gameObject.SetActive(false);
+		Host.Fill(hud);
+		foreach (var hidden in new[] { hud.Trailer, hud.FuelBtn, hud.TollBtn, hud.TakeJobBtn, hud.HeadlightBeam })
+			hidden.gameObject.SetActive(false);
+		return hud;
 	}
 
 	/// <summary>

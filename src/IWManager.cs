@@ -144,8 +144,8 @@ public class IWManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// An asset with its trigger zone; the custom data gives a map change its map and spawn, a toll gate its
-	/// price in ad values and whether it is a ferry.
+	/// An asset with its trigger zone; the custom data gives a cargo centre its light flag and places, a map
+	/// change its map and spawn, a toll gate its price in ad values and whether it is a ferry.
 	/// </summary>
 	private void BuildAsset(IWCell cell, IWAssetData ad)
 	{
@@ -157,7 +157,10 @@ public class IWManager : MonoBehaviour
 		switch (ad.type)
 		{
 			case "CargoCenter":
-				cell.Assets.Add(go.AddComponent<IWCargoCenter>());
+				IWCargoCenter cc = go.AddComponent<IWCargoCenter>();
+				cc.Light = Convert.ToInt32(custom[2]) == 1;
+				cc.Places = Convert.ToInt32(custom[3]);
+				cell.Assets.Add(cc);
 				break;
 			case "FuelStation":
 				cell.Assets.Add(go.AddComponent<IWFuelStation>());

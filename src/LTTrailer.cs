@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A light truck's trailer.
+/// A light truck's trailer, carrying light cargo.
 /// </summary>
 public class LTTrailer : MonoBehaviour
 {

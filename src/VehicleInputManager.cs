@@ -329,15 +329,30 @@ public class VehicleInputManager : MonoBehaviour
 	#endregion
 
 	#region Cargo
+	/// <summary>
+	/// Light cargo is loaded onto the vehicle; a trailer is hitched by the vehicle that tows it. Moving the
+	/// vehicle to hitch is no drive.
+	/// </summary>
 	public virtual void AttachCargo(CargoBase cb)
 	{
 		_cargo = cb;
+		ResetDistancePosition();
+		if (cb is LightCargo)
+		{
+			cb.transform.SetParent(_transf, false);
+			cb.transform.localPosition = new Vector3(0f, 1.5f, -1.5f);
+		}
 	}
 
+	/// <summary>
+	/// Light cargo is unloaded where the vehicle stands.
+	/// </summary>
 	public virtual CargoBase DetachCargo()
 	{
 		CargoBase cb = _cargo;
 		_cargo = null;
+		if (cb is LightCargo)
+			cb.transform.parent = null;
 		return cb;
 	}
 	#endregion

@@ -58,10 +58,12 @@ static class Play
 	/// <summary>
 	/// Puts the player's vehicle at a point of a cell with a heading, for two frames.
 	/// </summary>
-	public static void Put(string cell, float x, float z, float heading)
+	public static void Put(string cell, float x, float z, float heading) => PutAt(IWManager.Instance.Cells[cell].cell.transform.position + new Vector3(x, 0.8f, z), heading);
+
+	public static void PutAt(Vector3 position, float heading)
 	{
 		var spot = new GameObject("spot").transform;
-		spot.position = IWManager.Instance.Cells[cell].cell.transform.position + new Vector3(x, 0.8f, z);
+		spot.position = position;
 		spot.rotation = Quaternion.Euler(0, heading, 0);
 		GM.VIM.ResetVehiclePosition(spot);
 		UnityEngine.Object.DestroyImmediate(spot.gameObject);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's built-in components: box colliders with ray casts and trigger
-// messages, rigidbodies and joints, renderers, cameras, lights and audio. Nothing is drawn or heard.
+// messages, rigidbodies and locked joints, renderers, cameras, lights and audio. Nothing is drawn or heard.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,9 +32,11 @@ namespace UnityEngine
 			return found;
 		}
 
-		/// <summary>Sends OnTriggerEnter and OnTriggerExit where a rigidbody's collider meets a trigger.</summary>
+		/// <summary>Moves jointed objects, then sends OnTriggerEnter and OnTriggerExit where a rigidbody's collider
+		/// meets a trigger.</summary>
 		internal static void Step()
 		{
+			foreach (var joint in Object.FindObjectsOfType<Joint>()) joint.Follow();
 			var all = Object.FindObjectsOfType<Collider>();
 			var now = new HashSet<(Collider, Collider)>();
 			foreach (var trigger in all)
@@ -101,9 +103,32 @@ namespace UnityEngine
 		public float mass = 1f;
 	}
 
+	/// <summary>A joint whose linear motions are all locked holds its object where it was on the connected body.</summary>
 	public class Joint : Component
 	{
-		public Rigidbody connectedBody;
+		private Rigidbody _body;
+		private Vector3 _offset;
+		private Quaternion _turn;
+
+		public Rigidbody connectedBody
+		{
+			get { return _body; }
+			set
+			{
+				_body = value;
+				if (value == null) return;
+				_offset = Quaternion.Inverse(value.transform.rotation) * (transform.position - value.transform.position);
+				_turn = Quaternion.Inverse(value.transform.rotation) * transform.rotation;
+			}
+		}
+
+		internal void Follow()
+		{
+			var c = this as ConfigurableJoint;
+			if (!_body || c == null || c.xMotion != ConfigurableJointMotion.Locked || c.yMotion != ConfigurableJointMotion.Locked || c.zMotion != ConfigurableJointMotion.Locked) return;
+			transform.position = _body.transform.position + _body.transform.rotation * _offset;
+			transform.rotation = _body.transform.rotation * _turn;
+		}
 	}
 
 	public enum ConfigurableJointMotion { Locked, Limited, Free }
