@@ -174,7 +174,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public bool loop;
 		public bool isPlaying { get; private set; }
 
 		public void Play() => isPlaying = true;
