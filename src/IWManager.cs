@@ -301,10 +301,8 @@ public class IWManager : MonoBehaviour
 		if (d == null || d.cell == _player.Cell)
 			return;
 
-		IWCell old = _player.Cell;
-		TrafficWaypoint w = null;
-		if (old != null && SideTowards(d.cell, old) != IWDirection.IWNone)
-			w = d.cell.GetEntries(SideTowards(d.cell, old)).Length > 0 ? d.cell.GetEntries(SideTowards(d.cell, old))[0] : null;
+		TrafficWaypoint[] came = _player.Cell != null ? d.cell.GetEntries(SideTowards(d.cell, _player.Cell)) : new TrafficWaypoint[0];
+		TrafficWaypoint w = came.Length > 0 ? came[0] : null;
 		if (w == null)
 		{
 			foreach (IWDirection side in Sides)
