@@ -12,7 +12,6 @@ public class UIHelper : MonoBehaviour
 	private UIButton _focus;
 
 	public static UIHelper Instance { get { return _instance; } }
-	public UIButton Focus { get { return _focus; } }
 
 	void Awake()
 	{

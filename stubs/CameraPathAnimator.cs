@@ -9,8 +9,6 @@ public class CameraPathAnimator : MonoBehaviour
 	public Vector3[] points = new Vector3[0];
 	private float _time = -1f;
 
-	public bool isPlaying => _time >= 0f;
-
 	public void PlayForward() => _time = 0f;
 
 	private void Update()

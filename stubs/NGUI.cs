@@ -173,8 +173,6 @@ public abstract class UITweener : MonoBehaviour
 	private float _factor;
 	private int _direction;
 
-	public bool isPlaying => _direction != 0;
-
 	public void SetOnFinished(EventDelegate.Callback del)
 	{
 		onFinished.Clear();
