@@ -65,6 +65,15 @@ public class IWCargoCenter : IWAsset
 	}
 
 	/// <summary>
+	/// The cargo waiting here moves with the centre's cell when the world origin moves.
+	/// </summary>
+	public void MoveCargo(Vector3 shift)
+	{
+		foreach (CargoBase cb in _cargo)
+			cb.transform.position += shift;
+	}
+
+	/// <summary>
 	/// Opens or closes the pickup zones of the centre's cargo.
 	/// </summary>
 	public void ActivatePickup(bool activate)

@@ -221,7 +221,11 @@ public class IWManager : MonoBehaviour
 		_originX = x;
 		_originY = y;
 		foreach (IWCellData d in _cells.Values)
+		{
 			d.cell.transform.position += shift;
+			foreach (IWCargoCenter cc in d.cell.GetComponentsInChildren<IWCargoCenter>())
+				cc.MoveCargo(shift);
+		}
 		return shift;
 	}
 

@@ -42,24 +42,46 @@ public class JobTests
 		Assert.Equal(4, CargoAt("Nordic Freight").Length);
 	}
 
-	[Fact]
-	public void TakingAJobHitchesTheTrailerAndRoutesToTheDestination()
+	/// <summary>
+	/// Drives to the harbour as the player does and takes the trailer standing there to Nordic Freight.
+	/// </summary>
+	private static Trailer TakeJobAtTheHarbour()
 	{
 		Play.World();
-		var trailer = (Trailer)CargoAt("Nordic Freight")[0];
-		Play.PutAt(trailer.transform.position, 0);
+		Host.Run("place 0_-1");
+		Play.Frames(10);
+		Host.Run("place 0_-2");
+		Play.Frames(30);
+		var trailer = (Trailer)CargoAt("Harbour Logistics")[0];
 		Assert.NotNull(GameObject.Find("TakeTrailer"));
 		Play.Click("Trailer");
 		Play.Frames(2);
-		Assert.Equal(new[] { "City Parcel", "Harbour Logistics", "Andes Cargo" }, GameObject.Find("DestinationList").GetComponentsInChildren<UIButton>().Select(b => b.name));
-		Assert.Equal("Harbour Logistics, $1300", Play.Text("Harbour Logistics"));
-		Play.Click("Harbour Logistics");
+		Assert.Equal(new[] { "Nordic Freight", "City Parcel", "Andes Cargo" }, GameObject.Find("DestinationList").GetComponentsInChildren<UIButton>().Select(b => b.name));
+		Play.Click("Nordic Freight");
 		Play.Frames(40);
+		return trailer;
+	}
+
+	/// <summary>
+	/// Drives north for a while.
+	/// </summary>
+	private static void DriveNorth()
+	{
+		Input.SetAxis("Vertical", 1);
+		Play.Frames(200);
+		Input.SetAxis("Vertical", 0);
+	}
+
+	[Fact]
+	public void TakingAJobHitchesTheTrailerAndRoutesToTheDestination()
+	{
+		var trailer = TakeJobAtTheHarbour();
 		Assert.Same(trailer, Vim.Cargo);
 		Assert.Equal(trailer.Anchor.position, Vim.GetChassis().TowConnection.position);
 		Assert.False(trailer.Stand.enabled);
-		Assert.Equal(("18km", "Job received!\n'Timber from Nordic Freight'"), (Play.Text("RouteDistance"), Play.Text("NotificationText")));
-		Play.Put("0_0", 0, 0, 180);
+		Assert.Equal(("0_-2", "18km", "Job received!\n'Timber from Harbour Logistics'"), (IWPlayer.Instance.Cell.GetKey(), Play.Text("RouteDistance"), Play.Text("NotificationText")));
+		DriveNorth();
+		Assert.Equal(("0_-1", "12km"), (IWPlayer.Instance.Cell.GetKey(), Play.Text("RouteDistance")));
 		Assert.Equal(trailer.Anchor.position, Vim.GetChassis().TowConnection.position);
 	}
 
@@ -160,9 +182,8 @@ public class JobTests
 	[Fact]
 	public void TrailerJobIsSavedOnQuittingAndRestoredOnTheNextStart()
 	{
-		Play.World();
-		TakeJob("Harbour Logistics");
-		Play.Put("0_0", 5, 0, 180);
+		TakeJobAtTheHarbour();
+		DriveNorth();
 		Host.Run("key Escape");
 		Play.Click("QuitYes");
 		Play.Frames(40);
@@ -171,10 +192,10 @@ public class JobTests
 		Play.Click("Next");
 		Play.Frames(60);
 		var trailer = Vim.Cargo as Trailer;
-		Assert.Equal(("Timber from Nordic Freight", "0_-2", 0, "Harbour Logistics"), (trailer.Job.Name, trailer.Job.Destination, trailer.Job.Progress, trailer.Job.DestinationCompany));
+		Assert.Equal(("Timber from Harbour Logistics", "0_1", 0, "Nordic Freight"), (trailer.Job.Name, trailer.Job.Destination, trailer.Job.Progress, trailer.Job.DestinationCompany));
 		Assert.Equal(trailer.Anchor.position, Vim.GetChassis().TowConnection.position);
 		Assert.Same(Vim.GetComponent<Rigidbody>(), trailer.Joint.connectedBody);
-		Assert.Equal("12km", Play.Text("RouteDistance"));
+		Assert.Equal(("0_-1", "12km"), (IWPlayer.Instance.Cell.GetKey(), Play.Text("RouteDistance")));
 	}
 
 	[Fact]
