@@ -109,7 +109,8 @@ public static class GameData
 
 	/// <summary>
 	/// A heavy truck with four chassis: 4x2, 6x2 with a liftable axle, 6x4 after three jobs, and an 8x4
-	/// sold only in the app store; or a light truck with one. Cameras: driver, chase, top.
+	/// sold only in the app store; or a light truck with one. Cameras: driver, chase, top. The heavy truck
+	/// carries the drag-race timer.
 	/// </summary>
 	private static GameObject Truck(bool light)
 	{
@@ -137,6 +138,7 @@ public static class GameData
 			};
 			if (!light)
 			{
+				t.AddComponent<Dragrace>();
 				((CTSVehicle)vim).TrailerTowPoint = Host.Child(t.transform, "TowPoint").transform;
 				((CTSVehicle)vim).TrailerTowPoint.localPosition = new Vector3(0, 1.2f, -2);
 			}

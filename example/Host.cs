@@ -14,7 +14,7 @@ public static class Host
 {
 	public static GameServer Server;
 
-	public static void Start(string prefsPath)
+	public static void Start(string prefsPath, string firstScene = "menu")
 	{
 		Runtime.Reset(prefsPath);
 		Server?.Dispose();
@@ -24,7 +24,7 @@ public static class Host
 		Runtime.RegisterScene("Levelloader", () => new GameObject("LevelLoader").AddComponent<LevelLoader>());
 		Runtime.RegisterScene("IW_World", WorldScene.Build);
 		Runtime.RegisterScene("Traffic", WorldScene.BuildTraffic);
-		SceneManager.LoadScene("menu");
+		SceneManager.LoadScene(firstScene);
 	}
 
 	/// <summary>
@@ -79,6 +79,13 @@ public static class Host
 				break;
 			case "joystick":
 				Input.JoystickNames = arg == "none" ? new string[0] : new[] { arg };
+				break;
+			case "pause":
+			case "resume":
+				Runtime.SendToAll("OnApplicationPause", command == "pause");
+				break;
+			case "frametime":
+				Runtime.FrameTime = float.Parse(arg, CultureInfo.InvariantCulture);
 				break;
 			case "place":
 				Place(arg);
@@ -154,7 +161,11 @@ public static class Host
 				if (part.activeSelf)
 					s.Append(" " + part.name);
 			s.Append(vim.Horn.isPlaying ? " Horn\n" : "\n");
+			if (vim.GetChassis().Axles.Any(a => a.Liftable))
+				s.Append("  axle position " + vim.GetChassis().GetAxlePosition() + "\n");
 		}
+		if (TrafficSystem.Instance() != null)
+			s.Append("  traffic cars " + TrafficSystem.Instance().CarCount + "\n");
 		s.Append("  buttons:");
 		foreach (var button in UnityEngine.Object.FindObjectsOfType<UIButton>())
 			s.Append(" " + button.name);

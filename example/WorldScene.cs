@@ -7,6 +7,11 @@ using UnityEngine;
 /// </summary>
 public static class WorldScene
 {
+	/// <summary>
+	/// The scene's LocalTestVehicle, played when the world starts without the menu.
+	/// </summary>
+	public static int TestVehicle;
+
 	public static void Build()
 	{
 		new GameObject("UIHelper").AddComponent<UIHelper>();
@@ -40,7 +45,7 @@ public static class WorldScene
 		gm.GameDataPrefab = GameData.Prefab;
 		gm.MainCamera = new GameObject("Main Camera").AddComponent<Camera>();
 		gm.DirectionalLight = new GameObject("Sun").AddComponent<Light>();
-		gm.LocalTestVehicle = 0;
+		gm.LocalTestVehicle = TestVehicle;
 		gm.TestGearbox = GearboxType.eAutomatic;
 		gm.LightCargoPrefab = GameData.LightCargo();
 	}
