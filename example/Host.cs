@@ -14,11 +14,11 @@ public static class Host
 {
 	public static GameServer Server;
 
-	public static void Start(string prefsPath, string firstScene = "menu")
+	public static void Start(string prefsPath, string serverPath, string firstScene = "menu")
 	{
 		Runtime.Reset(prefsPath);
 		Server?.Dispose();
-		Server = new GameServer();
+		Server = new GameServer(serverPath);
 		GameData.Build();
 		Runtime.RegisterScene("menu", MenuScene.Build);
 		Runtime.RegisterScene("Levelloader", () => new GameObject("LevelLoader").AddComponent<LevelLoader>());

@@ -18,7 +18,7 @@ static class Program
 			WorldScene.TestVehicle = int.Parse(args[world + 1]);
 		string file = args.Where((a, i) => !a.StartsWith("--") && (world < 0 || i != world + 1)).FirstOrDefault();
 		TextReader input = file != null ? File.OpenText(file) : Console.In;
-		Host.Start("PlayerPrefs.json", world >= 0 ? "IW_World" : "menu");
+		Host.Start("PlayerPrefs.json", "GameServer.json", world >= 0 ? "IW_World" : "menu");
 		string line;
 		while ((line = input.ReadLine()) != null)
 		{

@@ -180,13 +180,15 @@ public class JobTests
 	}
 
 	[Fact]
-	public void TrailerJobIsSavedOnQuittingAndRestoredOnTheNextStart()
+	public void TrailerJobIsSavedOnQuittingRestoredOnTheNextStartAndDeliveredThere()
 	{
 		TakeJobAtTheHarbour();
 		DriveNorth();
 		Host.Run("key Escape");
 		Play.Click("QuitYes");
 		Play.Frames(40);
+		Play.ReloadPlayer();
+		Play.Start();
 		Play.Click("Next");
 		Play.Frames(20);
 		Play.Click("Next");
@@ -196,6 +198,16 @@ public class JobTests
 		Assert.Equal(trailer.Anchor.position, Vim.GetChassis().TowConnection.position);
 		Assert.Same(Vim.GetComponent<Rigidbody>(), trailer.Joint.connectedBody);
 		Assert.Equal(("0_-1", "12km"), (IWPlayer.Instance.Cell.GetKey(), Play.Text("RouteDistance")));
+		Input.SetAxis("Vertical", 1);
+		Play.Frames(330);
+		Input.SetAxis("Vertical", -1);
+		Play.Frames(150);
+		Input.SetAxis("Vertical", 0);
+		Play.Click("Trailer");
+		Play.Frames(40);
+		Assert.Equal("$1300", Play.Text("RewardLbl"));
+		Play.Click("RewardOk");
+		Assert.Equal("6300", Play.Text("Funds"));
 	}
 
 	[Fact]

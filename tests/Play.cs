@@ -14,6 +14,7 @@ static class Play
 	public static void Reset()
 	{
 		Runtime.Reset(Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json"));
+		ServerFile = PlayerPrefs.FilePath.Replace("prefs-", "server-");
 		Runtime.FrameTime = 1f / 30f;
 		Globals.Beta = false;
 		ReloadPlayer();
@@ -22,11 +23,16 @@ static class Play
 	}
 
 	/// <summary>
-	/// A fresh game started by the host, with its own game server, in the menu's first frames.
+	/// The game server's file of this test, beside its prefs file.
+	/// </summary>
+	public static string ServerFile;
+
+	/// <summary>
+	/// The game started by the host, with its own game server, in the menu's first frames.
 	/// </summary>
 	public static void Start()
 	{
-		Host.Start(PlayerPrefs.FilePath);
+		Host.Start(PlayerPrefs.FilePath, ServerFile);
 		Frames(2);
 	}
 

@@ -257,7 +257,7 @@ public class WorldTests
 		Play.Click("HelpPay");
 		Play.Frames(3);
 		Assert.Equal("Please check your Internet connection!", Play.Text("DialogText"));
-		Host.Server = new GameServer(int.Parse(port));
+		Host.Server = new GameServer(Play.ServerFile, int.Parse(port));
 		Play.Click("OK");
 		Play.Frames(40);
 		Assert.Equal("4900", Play.Text("Funds"));

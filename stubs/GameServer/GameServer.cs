@@ -1,7 +1,7 @@
 // Stand-in for the game's server: an HTTP server on 127.0.0.1 (a free port) that answers the game's
-// requests as JSON from its own in-memory state: funds, owned items, tokens and the job per profile,
-// its price list, its cargo list and the jobs it offers at the cargo centres of the maps in
-// Assets/Maps. A failed request answers { "error": code }.
+// requests as JSON from its own state: funds, owned items, tokens and the job per profile, kept in its
+// file between starts, its price list, its cargo list and the jobs it offers at the cargo centres of the
+// maps in Assets/Maps. A failed request answers { "error": code }.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +10,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Threading;
 
 public class GameServer : IDisposable
@@ -49,8 +50,8 @@ public class GameServer : IDisposable
 	private class Offer
 	{
 		public int Id;
-		public Centre Pickup;
-		public List<object[]> Destinations = new List<object[]>();
+		[JsonIgnore] public Centre Pickup;
+		[JsonIgnore] public List<object[]> Destinations = new List<object[]>();
 		public int Reward;
 	}
 
@@ -62,19 +63,35 @@ public class GameServer : IDisposable
 
 	private readonly HttpListener _listener = new HttpListener();
 	/// <summary>The profiles the server knows: a new player's profile 1.</summary>
-	private readonly Dictionary<int, Profile> _profiles = new Dictionary<int, Profile> { { 1, new Profile() } };
+	private Dictionary<int, Profile> _profiles = new Dictionary<int, Profile> { { 1, new Profile() } };
+
+	/// <summary>What the server keeps between starts: the profiles and the next job id.</summary>
+	private class Saved
+	{
+		public Dictionary<int, Profile> Profiles;
+		public int NextJob;
+	}
+
+	private static readonly JsonSerializerOptions Fields = new JsonSerializerOptions { IncludeFields = true };
+	private readonly string _file;
 
 	public string Url { get; }
 
-	/// <summary>Listens on the port, or on a free one.</summary>
-	public GameServer(int port = 0)
+	/// <summary>Listens on the port, or on a free one; reads what it kept in the file, if there is one.</summary>
+	public GameServer(string file, int port = 0)
 	{
+		_file = file;
+		if (File.Exists(file))
+		{
+			var saved = JsonSerializer.Deserialize<Saved>(File.ReadAllText(file), Fields);
+			(_profiles, _nextJob) = (saved.Profiles, saved.NextJob);
+		}
 		var probe = new TcpListener(IPAddress.Loopback, port);
 		probe.Start();
 		Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		foreach (string file in Directory.GetFiles("Assets/Maps", "*.json").OrderBy(f => f))
-			ReadMap(Path.GetFileName(file), JsonDocument.Parse(File.ReadAllText(file)).RootElement);
+		foreach (string map in Directory.GetFiles("Assets/Maps", "*.json").OrderBy(f => f))
+			ReadMap(Path.GetFileName(map), JsonDocument.Parse(File.ReadAllText(map)).RootElement);
 		_listener.Prefixes.Add(Url + "/");
 		_listener.Start();
 		new Thread(Serve) { IsBackground = true }.Start();
@@ -105,7 +122,12 @@ public class GameServer : IDisposable
 			catch (Exception) { return; }
 			Dictionary<string, object> reply;
 			using (var body = JsonDocument.Parse(new StreamReader(ctx.Request.InputStream).ReadToEnd()))
-				lock (_profiles) reply = Answer(ctx.Request.Url.AbsolutePath, body.RootElement);
+				lock (_listener)
+				{
+					reply = Answer(ctx.Request.Url.AbsolutePath, body.RootElement);
+					if (!reply.ContainsKey("error"))
+						File.WriteAllText(_file, JsonSerializer.Serialize(new Saved { Profiles = _profiles, NextJob = _nextJob }, Fields));
+				}
 			byte[] bytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
 			ctx.Response.ContentType = "application/json";
 			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -162,10 +184,13 @@ public class GameServer : IDisposable
 		return Ok("funds", p.Funds, "amount", amount * 1000);
 	}
 
+	/// <summary>An empty token starts a new session; any other must be the last one given.</summary>
+	private static bool Session(Profile p, JsonElement data) => Str(data, "token") == "" || Str(data, "token") == p.Token;
+
 	/// <summary>A payment (toll, help); answers a new token.</summary>
 	private Dictionary<string, object> Pay(Profile p, JsonElement data)
 	{
-		if (Str(data, "token") != p.Token) return Error("errToken");
+		if (!Session(p, data)) return Error("errToken");
 		if (p.Funds < Int(data, "amount")) return Error("errNoFunds");
 		p.Funds -= Int(data, "amount");
 		return Ok("funds", p.Funds, "token", NewToken(p));
@@ -174,7 +199,7 @@ public class GameServer : IDisposable
 	/// <summary>A watched ad; answers a new token. One not consumed by a service pays the last job's bonus.</summary>
 	private Dictionary<string, object> Ad(Profile p, JsonElement data)
 	{
-		if (Str(data, "token") != p.Token) return Error("errToken");
+		if (!Session(p, data)) return Error("errToken");
 		if (!data.GetProperty("consume").GetBoolean())
 		{
 			p.Funds += p.Bonus;
