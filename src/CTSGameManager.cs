@@ -754,8 +754,11 @@ public class CTSGameManager : CarGameManager
         // Play time is set rather than added, measured from Start; distance and fuel are added on
         // top of per-job totals.
         Stats.PlayTime = Mathf.RoundToInt(Time.time - _gameStartTime);
-        Stats.Distance += _vim.TravelDistance;
-        Stats.Fuel += _vim.GetFuelConsumed();
+        if (_vim != null)
+        {
+            Stats.Distance += _vim.TravelDistance;
+            Stats.Fuel += _vim.GetFuelConsumed();
+        }
 
         _local.LoadAdOnLevelLoad = true;
         _gmh.QuitConfirm.SetActive(false);
@@ -2093,6 +2096,7 @@ public class CTSGameManager : CarGameManager
     private void OnHelpCancel()
     {
         _vim.CameraScript.enabled = true;
+        OnQuit_No();
     }
 
     private void HelpResetVehicle()

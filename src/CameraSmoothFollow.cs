@@ -189,7 +189,7 @@ public class CameraSmoothFollow : MonoBehaviour
 							_mouseX += tempFloat;
 		            	}
 		            }
-		            else if(touch.phase == TouchPhase.Ended)
+		            else if(touch.phase == TouchPhase.Ended && touch.fingerId == _orbitFingerId)
 		            {
 						_orbitActive = false;
 						_orbitFingerId = -1;

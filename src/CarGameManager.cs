@@ -31,7 +31,7 @@ public class CarGameManager : GameManager
 	#region Local player
 	/// <summary>
 	/// Does nothing if a vehicle already exists; any failure, such as a null spawn point, is
-	/// silently swallowed.
+	/// logged and swallowed.
 	/// </summary>
 	protected virtual void SpawnLocalVehicle( int vehicleID)
 	{
@@ -74,8 +74,9 @@ public class CarGameManager : GameManager
 				DestroyImmediate(ecs.gameObject);
 			}
 		}
-		catch(System.Exception)
+		catch(System.Exception e)
 		{
+			Debug.Log(e);
 		}
 	}
 

@@ -95,6 +95,8 @@ public class ChassisProperties : MonoBehaviour {
 		// Any axle action is processed only when the next-action time has passed.
 		if(_axleAction != 0 && _nextActionTime < Time.time)
 		{
+			// The action ends after every liftable axle has had this frame's move.
+			bool done = false;
 			// Axles[i] maps to otherAxles[i-1] because Axles[0] is the rear axle.
 			for(int i=1; i<Axles.Length; ++i)
 			{
@@ -118,9 +120,11 @@ public class ChassisProperties : MonoBehaviour {
 					}
 					else
 						_axles.otherAxles[i-1].maxSteeringAngle = 0;
-					_axleAction = 0;
+					done = true;
 				}
 			}
+			if(done)
+				_axleAction = 0;
 			_dynamics.SetWheelsParams();
 		}
 	}

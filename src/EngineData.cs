@@ -39,8 +39,8 @@ public class EngineData : ScriptableObject {
 			// 800 Nm gives 400 at 500 rpm.
 			return Mathf.RoundToInt(Mathf.Lerp(0, TorqueCurve[0].torque, 1f - (TorqueCurve[0].rpm - rpm) / (float)TorqueCurve[0].rpm));
 		} else if(max == -1) {
-			// Above the last point torque falls off linearly, reaching 0 at 10000 rpm.
-			return Mathf.RoundToInt(Mathf.Lerp(0, TorqueCurve[TorqueCurve.Length-1].torque, (10000 - rpm) / 10000f));
+			// Above the last point torque falls off linearly from it, reaching 0 at 10000 rpm.
+			return Mathf.RoundToInt(Mathf.Lerp(0, TorqueCurve[TorqueCurve.Length-1].torque, (10000 - rpm) / (float)(10000 - TorqueCurve[TorqueCurve.Length-1].rpm)));
 		}
 		return Mathf.RoundToInt(Mathf.Lerp(TorqueCurve[min].torque, TorqueCurve[max].torque, (TorqueCurve[min].rpm - rpm) / (float)(TorqueCurve[min].rpm - TorqueCurve[max].rpm)));
 	}

@@ -11,7 +11,7 @@ public class EngineTests
 		var curve = Play.Curve(1000, 800, 2000, 1200);
 		Assert.Equal(400, EngineData.GetTorqueAtRpm(500, curve));
 		Assert.Equal(1000, EngineData.GetTorqueAtRpm(1500, curve));
-		Assert.Equal(480, EngineData.GetTorqueAtRpm(6000, curve));
+		Assert.Equal(600, EngineData.GetTorqueAtRpm(6000, curve));
 		Assert.Equal(0, EngineData.GetTorqueAtRpm(1500, new TorqueCurveData[0]));
 	}
 

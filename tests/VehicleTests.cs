@@ -23,6 +23,7 @@ public class VehicleTests
 			new ChassisAxleData { Powered = true },
 			new ChassisAxleData { SteeringAngle = 10, LeftWheel = wheel },
 			new ChassisAxleData { Liftable = true, SteeringAngle = 15 },
+			new ChassisAxleData { Liftable = true, SteeringAngle = 15 },
 		};
 		return c;
 	}
@@ -36,7 +37,7 @@ public class VehicleTests
 		Assert.True(chassis.gameObject.activeSelf && chassis.IsLiftableAxle());
 		Assert.True(axles.rearAxle.powered);
 		Assert.Equal(30000, axles.rearAxle.suspensionRate);
-		Assert.Equal(2, axles.otherAxles.Length);
+		Assert.Equal(3, axles.otherAxles.Length);
 		Assert.Equal((0.3f, 10f), (axles.otherAxles[0].suspensionTravel, axles.otherAxles[0].maxSteeringAngle));
 		Assert.Equal((0f, 0f), (axles.otherAxles[1].suspensionTravel, axles.otherAxles[1].maxSteeringAngle));
 		var wheel = chassis.GetComponent<Wheel>();
@@ -56,12 +57,13 @@ public class VehicleTests
 		Assert.Equal(-1, chassis.GetAxlePosition());
 		Assert.InRange(axles.otherAxles[1].suspensionTravel, 0.1f, 0.2f);
 		Play.Frames(20);
-		Assert.Equal(0.35, axles.otherAxles[1].suspensionTravel, 3);
-		Assert.Equal(15f, axles.otherAxles[1].maxSteeringAngle);
+		Assert.Equal((0.35, 0.35), (System.Math.Round(axles.otherAxles[1].suspensionTravel, 3), System.Math.Round(axles.otherAxles[2].suspensionTravel, 3)));
+		Assert.Equal((15f, 15f), (axles.otherAxles[1].maxSteeringAngle, axles.otherAxles[2].maxSteeringAngle));
 
 		chassis.RiseAxle();
 		Play.Frames(40);
 		Assert.Equal((0f, 0f), (axles.otherAxles[1].suspensionTravel, axles.otherAxles[1].maxSteeringAngle));
+		Assert.Equal((0f, 0f), (axles.otherAxles[2].suspensionTravel, axles.otherAxles[2].maxSteeringAngle));
 		Assert.Equal(1, chassis.GetAxlePosition());
 
 		chassis.SwitchAxle();

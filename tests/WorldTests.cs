@@ -218,6 +218,11 @@ public class WorldTests
 		Play.Click("QuitNo");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(AudioListener.pause);
+		Host.Run("key Escape");
+		Play.Click("HelpButton");
+		Play.Frames(40);
+		Play.Click("HelpCancel");
+		Assert.Equal((1f, false), (Time.timeScale, AudioListener.pause));
 		Play.Click("ExitButton");
 		Play.Click("QuitYes");
 		Play.Frames(40);
@@ -230,6 +235,18 @@ public class WorldTests
 		Play.Frames(60);
 		Assert.Equal("0_-1", Cell);
 		Assert.Equal((new Vector3(5, 0.8f, 10), 45f), (Vim.transform.position, (float)Mathf.RoundToInt(Vim.transform.eulerAngles.y)));
+
+		Play.Click("ExitButton");
+		Play.Click("QuitYes");
+		Play.Frames(40);
+		Play.Click("Next");
+		Play.Frames(20);
+		Play.Click("Next");
+		Play.Frames(2);
+		Host.Run("key Escape");
+		Play.Click("QuitYes");
+		Play.Frames(40);
+		Assert.Equal("menu", Runtime.ActiveScene);
 	}
 
 	[Fact]
