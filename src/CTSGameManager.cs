@@ -783,12 +783,11 @@ public class CTSGameManager : CarGameManager
             _local.Ads.ShowBanner(false);
         }
         _gmh.QuitConfirm.SetActive(false);
-        VehicleInputManager vim = _vim;
-        if (vim != null)
+        if (_vim != null)
         {
-            _local.DriveCam = vim.ActiveCamera;
+            _local.DriveCam = _vim.ActiveCamera;
             VehicleProperties vp = GameData.GetVehicle(_local.VehicleID);
-            vp.Fuel = vim.GetFuelLevel();
+            vp.Fuel = _vim.GetFuelLevel();
         }
 
         _local.Save(GameData);
@@ -923,11 +922,8 @@ public class CTSGameManager : CarGameManager
         base.SpawnLocalVehicle(vehicleID);
 
         IWPlayer player = NGUITools.AddMissingComponent<IWPlayer>(_localVehicle);
-        Drivetrain dt = _localVehicle.GetComponent<Drivetrain>();
-        Axles axles = _localVehicle.GetComponent<Axles>();
         _vim = _localVehicle.GetComponent<VehicleInputManager>();
-        GameMenuHelper gmh = GameMenuHelper.Instance;
-        gmh.CameraName.text = string.Format("{0}", _local.DriveCam + 1);
+        GameMenuHelper.Instance.CameraName.text = string.Format("{0}", _local.DriveCam + 1);
 
         PlayerInput pi = PlayerInput[(int)_local.InputMode];
         GearboxType gb = _local.Gearbox;
@@ -1032,8 +1028,7 @@ public class CTSGameManager : CarGameManager
         if(_vim)
         {
             int cam = _vim.ChangeCamera();
-            GameMenuHelper gmh = GameMenuHelper.Instance;
-            gmh.CameraName.text = string.Format("{0}", cam + 1);
+            GameMenuHelper.Instance.CameraName.text = string.Format("{0}", cam + 1);
         }
     }
 
@@ -1041,18 +1036,15 @@ public class CTSGameManager : CarGameManager
     {
         if (_localVehicle)
         {
-            VehicleInputManager vim = _vim;
-            bool hl = vim.ChangeHeadlights();
+            bool hl = _vim.ChangeHeadlights();
             if(hl)
             {
-                GameMenuHelper gmh = GameMenuHelper.Instance;
-                gmh.Headlights.defaultColor = Color.green;
+                GameMenuHelper.Instance.Headlights.defaultColor = Color.green;
                 _gmh.HeadlightBeam.gameObject.SetActive(true);
             }
             else
             {
-                GameMenuHelper gmh = GameMenuHelper.Instance;
-                gmh.Headlights.defaultColor = Color.white;
+                GameMenuHelper.Instance.Headlights.defaultColor = Color.white;
                 _gmh.HeadlightBeam.gameObject.SetActive(false);
             }
         }
@@ -1122,10 +1114,9 @@ public class CTSGameManager : CarGameManager
             return;
         }
 
-        VehicleInputManager vim = _vim;
-        if (vim.Cargo)
+        if (_vim.Cargo)
         {
-            IWCargoCenter cc = vim.Cargo.CargoCenter;
+            IWCargoCenter cc = _vim.Cargo.CargoCenter;
             if (cc)
             {
                 IWCargoCell cl = cc.GetComponentInParent<IWCargoCell>();
@@ -1142,7 +1133,7 @@ public class CTSGameManager : CarGameManager
                     Api.SendRequest("/finishjob/", p, OnFinishJob);
 
                     // update game state
-                    CargoBase cb = vim.DetachCargo();
+                    CargoBase cb = _vim.DetachCargo();
                     cb.CargoCenter = null;
                     cb.Job = null;
                     // Visible cargo stays at the center; other cargo goes back to the pool.
@@ -1155,7 +1146,7 @@ public class CTSGameManager : CarGameManager
                         ReleaseCacheObject(cb.GetCacheKey(), cb.gameObject);
                     }
                     cc.RemoveParking();
-                    LightTruck lt = vim as LightTruck;
+                    LightTruck lt = _vim as LightTruck;
                     if(lt != null)
                     {
                         cc.ActivatePickup(true);
@@ -1175,7 +1166,7 @@ public class CTSGameManager : CarGameManager
                 return;
             }
 
-            LightTruck lt = vim as LightTruck;
+            LightTruck lt = _vim as LightTruck;
             Trailer tr = cb as Trailer;
 
             if (lt != null && tr != null)
@@ -1813,8 +1804,7 @@ public class CTSGameManager : CarGameManager
         OverlayManager.Instance.DoCycle(delegate
         {
             UpdateWorldOrigin();
-            TollUI tg = _gmh.Toll;
-            tg.Show(_local.AdValue, _iwTollGate, _local.Ads.IsRewardedVideoReady(), OnBuyTollCallback, OnAdsTollCallback, OnCancelTollCallback);
+            _gmh.Toll.Show(_local.AdValue, _iwTollGate, _local.Ads.IsRewardedVideoReady(), OnBuyTollCallback, OnAdsTollCallback, OnCancelTollCallback);
         });
     }
 
@@ -1977,8 +1967,7 @@ public class CTSGameManager : CarGameManager
             return;
         }
 
-        VehicleInputManager vim = _vim;
-        vim.SetCruiseControl(CruiseCallaback);
+        _vim.SetCruiseControl(CruiseCallaback);
     }
 
     public void OnHelp()
@@ -2363,8 +2352,7 @@ public class CTSGameManager : CarGameManager
         if(_vim != null)
         {
             bool hb = _vim.ToggleHandBrake();
-            GameMenuHelper gmh = GameMenuHelper.Instance;
-            UILabel l = gmh.HandBrake.GetComponentInChildren<UILabel>();
+            UILabel l = GameMenuHelper.Instance.HandBrake.GetComponentInChildren<UILabel>();
             l.color = hb  ? Color.red : Color.white;
         }
     }

@@ -137,7 +137,6 @@ public class CameraSmoothFollow : MonoBehaviour
 			_wantedRotationAngle = Target.eulerAngles.y;
 
 		_dist = Mathf.MoveTowards (_dist, _wantedDistance, Time.deltaTime*HeightDamping*3);
-		float wantedHeight = _wantedHeight;
 		
 		var currentRotationAngle = _transf.eulerAngles.y;
 		var currentHeight = _transf.position.y;
@@ -146,7 +145,7 @@ public class CameraSmoothFollow : MonoBehaviour
 		currentRotationAngle = Mathf.LerpAngle (currentRotationAngle, _wantedRotationAngle, RotationDamping * Time.deltaTime);
 
 		// Damp the height
-		currentHeight = Mathf.Lerp (currentHeight, wantedHeight, HeightDamping * Time.deltaTime);
+		currentHeight = Mathf.Lerp (currentHeight, _wantedHeight, HeightDamping * Time.deltaTime);
 
 		// Convert the angle into a rotation
 		var currentRotation = Quaternion.Euler (0, currentRotationAngle, 0);
@@ -226,7 +225,7 @@ public class CameraSmoothFollow : MonoBehaviour
 		Vector3 direction = probePos - Target.position;
 		// The hit shortens the wanted distance to the horizontal component of the hit: for
 		// hit.distance 5 and a rise of 3, the distance becomes 4.
-		if (Physics.Raycast(Target.position, direction, out hit, direction.magnitude, (int)CollisionLayers))
+		if (Physics.Raycast(Target.position, direction, out hit, direction.magnitude, CollisionLayers))
 		{
 			if(!hit.collider.isTrigger)
 			{

@@ -54,25 +54,25 @@ public class EngineData : ScriptableObject {
 			{
 				// Torque times rpm divided by 9548.8 gives kW; the result is multiplied by 1.359
 				// into metric horsepower, e.g. 2000 Nm at 1500 rpm is about 314 kW, 427 hp.
-				int hp = Mathf.RoundToInt((float)(tcd.torque * tcd.rpm) / 9548.8f);
+				int hp = Mathf.RoundToInt((tcd.torque * tcd.rpm) / 9548.8f);
 				if(hp >= max) {
 					max = hp;
 					rpm = tcd.rpm;
 				}
 			}
-			max = Mathf.RoundToInt((float)max * 1.359f);
+			max = Mathf.RoundToInt(max * 1.359f);
 		} else {
 			// With a step, sampling runs from step up to the last curve rpm; ties keep the higher
 			// rpm because of >=.
 			for(int ix = step; ix < data[data.Length-1].rpm + step; ix += step)
 			{
-				int hp = Mathf.RoundToInt((float)(GetTorqueAtRpm(ix, data) * ix) / 9548.8f);
+				int hp = Mathf.RoundToInt((GetTorqueAtRpm(ix, data) * ix) / 9548.8f);
 				if(hp >= max) {
 					max = hp;
 					rpm = ix;
 				}
 			}
-			max = Mathf.RoundToInt((float)max * 1.359f);
+			max = Mathf.RoundToInt(max * 1.359f);
 		}
 	}
 	

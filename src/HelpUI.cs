@@ -76,7 +76,7 @@ public class HelpUI : MonoBehaviour {
 		button.isEnabled = ads;
 
 		// Play the tween
-		TweenAlpha tween = GetComponent<TweenAlpha>() as TweenAlpha;
+		TweenAlpha tween = GetComponent<TweenAlpha>();
 		// Clearing onFinished drops the deactivate handler from an earlier Hide so the panel is
 		// not switched off after fading in.
 		tween.onFinished.Clear();
