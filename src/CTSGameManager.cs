@@ -213,18 +213,18 @@ public class CTSGameManager : CarGameManager
             IWClimate.Instance.SetTime(td);
         }
 
-        VehicleProperties ep = GameData.GetVehicle(LocalTestVehicle);
-        if(ep)
+        VehicleProperties vp = GameData.GetVehicle(LocalTestVehicle);
+        if(vp)
         {
-            IWClimate.Instance.SetState(ep.Snow, ep.Outside);
+            IWClimate.Instance.SetState(vp.Snow, vp.Outside);
             string mapname = _iw.SavePath;
-            if(!string.IsNullOrEmpty(ep.WorldMap))
+            if(!string.IsNullOrEmpty(vp.WorldMap))
             {
                 string spawncell;
                 IWDirection spawnentry;
                 // A spawn cell key has the form "x_y" optionally followed by a space and a
                 // direction name.
-                if(!string.IsNullOrEmpty(ep.SpawnCell) && ParseSpawn(ep.SpawnCell, out spawncell, out spawnentry))
+                if(!string.IsNullOrEmpty(vp.SpawnCell) && ParseSpawn(vp.SpawnCell, out spawncell, out spawnentry))
                 {
                     int sep = spawncell.IndexOf("_");
                     if(sep >= 0)
@@ -235,11 +235,11 @@ public class CTSGameManager : CarGameManager
                         // map instead of the stored map name.
                         if(idxx <= -160)
                         {
-                            ep.WorldMap = "SouthAmerica.json";
+                            vp.WorldMap = "SouthAmerica.json";
                         }
                     }
                 }
-                mapname = "Assets/Maps/" + ep.WorldMap;
+                mapname = "Assets/Maps/" + vp.WorldMap;
             }
             _iw.LoadWorld(mapname);
         }
@@ -1954,7 +1954,7 @@ public class CTSGameManager : CarGameManager
         _vim.CameraScript.enabled = true;
     }
 
-    private void CruiseCallaback(object arg)
+    private void CruiseCallback(object arg)
     {
         bool ison = (bool)arg;
         _gmh.CruiseControl.defaultColor = ison ? Color.blue : Color.white;
@@ -1967,7 +1967,7 @@ public class CTSGameManager : CarGameManager
             return;
         }
 
-        _vim.SetCruiseControl(CruiseCallaback);
+        _vim.SetCruiseControl(CruiseCallback);
     }
 
     public void OnHelp()

@@ -165,10 +165,10 @@ public class CTSVehicle : VehicleInputManager {
 
 				GameObject tg = _gm.SpawnTrailer(j, pos, rot, tidx);
 				if(tg) {
-					Trailer trailert = tg.GetComponent<Trailer>();
+					Trailer trailer = tg.GetComponent<Trailer>();
 					// The job's destination, progress and company are set after hitching, on the
 					// same Job object passed to the spawn.
-					AttachCargo(trailert);
+					AttachCargo(trailer);
 				}
 				if(td.Contains("dest")) {
 					l = td["dest"] as System.Collections.IList;

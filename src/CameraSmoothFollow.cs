@@ -89,9 +89,9 @@ public class CameraSmoothFollow : MonoBehaviour
 		_wantedDistance = Distance;
 		
 		//move the camera first to the new position
-		float s1 = HeightDamping;
-		float s2 = RotationDamping;
-		float s3 = VelocityDamping;
+		float heightDamping = HeightDamping;
+		float rotationDamping = RotationDamping;
+		float velocityDamping = VelocityDamping;
 
 		HeightDamping = 1000;
 		RotationDamping = 1000;
@@ -99,9 +99,9 @@ public class CameraSmoothFollow : MonoBehaviour
 
 		LateUpdate();
 
-		HeightDamping = s1;
-		RotationDamping = s2;
-		VelocityDamping = s3;
+		HeightDamping = heightDamping;
+		RotationDamping = rotationDamping;
+		VelocityDamping = velocityDamping;
 	}
 
 	#endregion
@@ -119,13 +119,13 @@ public class CameraSmoothFollow : MonoBehaviour
 		if(Time.deltaTime == 0)
 			return;
 		
-		Vector3 temp = (Target.position - _lastPos) / Time.deltaTime;
-		temp.y = 0;
+		Vector3 velocity = (Target.position - _lastPos) / Time.deltaTime;
+		velocity.y = 0;
 		// Heading only follows movement faster than about 0.84 units/s (sqrt 0.7), so a
 		// near-stationary target keeps the last heading instead of jittering.
-		if(temp.sqrMagnitude > 0.7f)
+		if(velocity.sqrMagnitude > 0.7f)
 		{
-			_currentVelocity = Vector3.Lerp (_currentVelocity, temp, VelocityDamping * Time.deltaTime);
+			_currentVelocity = Vector3.Lerp (_currentVelocity, velocity, VelocityDamping * Time.deltaTime);
 		
 			// Calculate the current rotation angles
 			_wantedRotationAngle = Mathf.Atan2(_currentVelocity.x, _currentVelocity.z)*Mathf.Rad2Deg;
@@ -153,7 +153,7 @@ public class CameraSmoothFollow : MonoBehaviour
 		// Set the position of the camera on the x-z plane to:
 		// distance meters behind the target
 		Vector3 wantedPos = Target.position;
-		Quaternion tempRotation = currentRotation;
+		Quaternion cameraRotation = currentRotation;
 
 		// Orbiting uses only the first touch that begins in the central region; other fingers are
 		// ignored until it ends.
@@ -183,9 +183,9 @@ public class CameraSmoothFollow : MonoBehaviour
 		            	if(touch.fingerId == _orbitFingerId)
 		            	{
 							_orbitTime = Time.time;
-							var tempFloat = ((touch.position.x - _lastTouchPos.x) * 180) / _sensitivity;
+							var angle = ((touch.position.x - _lastTouchPos.x) * 180) / _sensitivity;
 							_lastTouchPos = touch.position;
-							_mouseX += tempFloat;
+							_mouseX += angle;
 		            	}
 		            }
 		            else if(touch.phase == TouchPhase.Ended && touch.fingerId == _orbitFingerId)
@@ -205,7 +205,7 @@ public class CameraSmoothFollow : MonoBehaviour
 				// Damp the rotation around the y-axis
 				currentRotationAngle = Mathf.LerpAngle (currentRotationAngle, _mouseX, Time.deltaTime * 4);
 
-				tempRotation = Quaternion.Euler (0, currentRotationAngle, 0);
+				cameraRotation = Quaternion.Euler (0, currentRotationAngle, 0);
 			}
 			else
 				_mouseX = 0;
@@ -214,8 +214,8 @@ public class CameraSmoothFollow : MonoBehaviour
 		// The probe uses the full Distance and target height so collision is tested against the
 		// ideal spot, not the smoothed current one.
 		Vector3 probePos = wantedPos;
-		probePos -= tempRotation * Vector3.forward * Distance;
-		wantedPos -= tempRotation * Vector3.forward *_dist;
+		probePos -= cameraRotation * Vector3.forward * Distance;
+		wantedPos -= cameraRotation * Vector3.forward *_dist;
 
 		probePos.y = Target.position.y + Height;
 
@@ -232,8 +232,8 @@ public class CameraSmoothFollow : MonoBehaviour
 				Debug.DrawLine (Target.position, hit.point, Color.red);
 				
 				_wantedHeight = hit.point.y;
-				float dist2 = hit.point.y - Target.position.y;
-				_wantedDistance = Mathf.Sqrt(hit.distance*hit.distance-dist2*dist2);
+				float rise = hit.point.y - Target.position.y;
+				_wantedDistance = Mathf.Sqrt(hit.distance*hit.distance-rise*rise);
 			}
 		}
 		else

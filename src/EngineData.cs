@@ -83,18 +83,18 @@ public class EngineData : ScriptableObject {
 		if(step == -1) {
 			foreach(TorqueCurveData tcd in data)
 			{
-				int hp = tcd.torque;
-				if(hp >= max) {
-					max = hp;
+				int torque = tcd.torque;
+				if(torque >= max) {
+					max = torque;
 					rpm = tcd.rpm;
 				}
 			}
 		} else {
 			for(int ix = step; ix < data[data.Length-1].rpm + step; ix += step)
 			{
-				int hp = GetTorqueAtRpm(ix, data);
-				if(hp >= max) {
-					max = hp;
+				int torque = GetTorqueAtRpm(ix, data);
+				if(torque >= max) {
+					max = torque;
 					rpm = ix;
 				}
 			}

@@ -54,12 +54,12 @@ public class GameManager : MonoBehaviour {
 		get {
 			if(_gamedata == null) {
 				// Find if it exists
-				GameObject _data = GameObject.Find("_GameData_");
-				if(_data == null) {
-					_data = (GameObject)GameObject.Instantiate(GameDataPrefab);
-					_data.name = "_GameData_";
+				GameObject data = GameObject.Find("_GameData_");
+				if(data == null) {
+					data = (GameObject)GameObject.Instantiate(GameDataPrefab);
+					data.name = "_GameData_";
 				}
-				_gamedata = _data.GetComponent<GameDataProperties>();
+				_gamedata = data.GetComponent<GameDataProperties>();
 			}
 			return _gamedata;
 		}

@@ -81,9 +81,9 @@ public class GarageSheet : CTSMenuSheet {
 	/// LCD text is updated as well.
 	/// </summary>
 	/// <param name="id">Identifier.</param>
-	/// <param name="foreceRespawn">If set to <c>true</c> force respawn.</param>
-	public void SpawnVehicle(int id, bool foreceRespawn = false) {
-		if (_spawnedid == id && !foreceRespawn) {
+	/// <param name="forceRespawn">If set to <c>true</c> force respawn.</param>
+	public void SpawnVehicle(int id, bool forceRespawn = false) {
+		if (_spawnedid == id && !forceRespawn) {
 			return;
 		}
 		
